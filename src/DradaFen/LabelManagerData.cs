@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace DradaFen {
+	[System.Serializable]
+	public class LabelManagerData : ScriptableObject {
+		public ActionMessage[] messages;
+	}
+}
