@@ -36,6 +36,7 @@ namespace DradaFen
 		public string graphVersion = "2.10";
 		public string loginURL = string.Empty;
 		public string redirectURL = string.Empty;
+		public string graphURL = "https://graph.facebook.com/";
 
 		/// <summary>
 		/// The check interval with the webservice.
@@ -327,7 +328,7 @@ namespace DradaFen
 
 		private IEnumerator RequestGraphAPI (string request, FBConnectCallback resultCallback, FBConnectCallback errorCallback = null)
 		{
-			string url = "https://graph.facebook.com/" + request + "&access_token=" + FBConnect.accessToken + "&format=json";
+			string url = graphURL + request + "&access_token=" + FBConnect.accessToken + "&format=json";
 
 			if (instance.debug)
 			{
@@ -401,7 +402,7 @@ namespace DradaFen
 		/// </summary>
 		private IEnumerator postLinkOnUserTimelineRoutine(string message, string link, FBConnectCallback successCallback, FBConnectCallback errorCallback)
 		{
-			string url = "https://graph.facebook.com/me/feed?access_token=" + FBConnect.accessToken + "&format=json";
+			string url = graphURL + "me/feed?access_token=" + FBConnect.accessToken + "&format=json";
 
 			if (instance.debug)
 			{

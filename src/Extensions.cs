@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Extensions
+{
+	public static void SetAlpha(this Graphic graphic, float alpha)
+	{
+		Color color = graphic.color;
+		color.a = alpha;
+		graphic.color = color;
+	}
+
+	public static void SetPosition(this RectTransform rectTransform, float x, float y)
+	{
+		Vector3 position = rectTransform.localPosition;
+		position.x = x;
+		position.y = y;
+		rectTransform.localPosition = position;
+	}
+
+	public static Color CloneWithAlpha(this Color color, float alpha)
+	{
+		return new Color (color.r, color.g, color.b, alpha);
+	}
+
+	public static float ToRadian(this float degrees)
+	{
+		return degrees * Mathf.PI / 180f;
+	}
+}

@@ -1,0 +1,6 @@
+public enum PlanetNavItemMode
+{
+	Free,
+	NeedRegister,
+	Locked
+}
