@@ -32,7 +32,7 @@ namespace Example
             Scene("Intro", Intro);
             Scene("HowTo", HowTo);
             Scene("MainMenu", MainMenu);
-            Scene("Register", Register);
+            Scene("Register", Registration);
             Scene("VRLevelSelector", VRLevelSelector);
             Scene("Level-00", Level00);
             for (int i = 1; i <= 8; i++) { int level = i; Scene("Level-0" + level, () => Race(level)); }
@@ -155,7 +155,7 @@ namespace Example
             settingsPanel.closeButton = Btn("closeButton", settingsPanel.component.transform, "", "label_close");
         }
 
-        static void Register()
+        static void Registration()
         {
             MainCamera();
             var view = Attach<RegisterView>(Canvas("Canvas"));

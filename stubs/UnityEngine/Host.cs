@@ -69,6 +69,7 @@ namespace UnityEngine
                     {
                         mb.started = true;
                         if (Send(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
+                        Send(mb, "OnBecameVisible"); // nothing is culled here: every renderer is in view
                     }
             foreach (var mb in LiveBehaviours(true)) if (mb.live) Send(mb, "Update");
             ResumeCoroutines();
