@@ -79,7 +79,7 @@ namespace Example
             {
                 case "screen" when p.Length == 1: return Screen();
                 case "click" when p.Length == 2: return Click(p[1]);
-                case "type" when p.Length >= 2: return Type(p[1], Regex.Match(line.Trim(), @"^type\s+\S+\s?(.*)$").Groups[1].Value);
+                case "type" when p.Length >= 2: return TypeText(p[1], Regex.Match(line.Trim(), @"^type\s+\S+\s?(.*)$").Groups[1].Value);
                 case "swipe" when p.Length == 2 && Num(1, out a): Swipe(a); return "";
                 case "tap" when p.Length == 1: Swipe(0); return "";
                 case "keys" when p.Length >= 2: return Keys(p.Skip(1).ToArray());
@@ -151,7 +151,7 @@ namespace Example
             return "";
         }
 
-        static string Type(string name, string text)
+        static string TypeText(string name, string text)
         {
             var field = Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.name == name && f.gameObject.activeInHierarchy);
             if (field == null) return "error: no active input field " + name;

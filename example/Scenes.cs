@@ -235,15 +235,15 @@ namespace Example
         // the arrival trigger on the last leg and the landing target at the station.
         static void Race(int level)
         {
-            var gm = Go("GameManager");
-            var manager = gm.AddComponent<GameManager>();
+            var gm = Go("GameManager"); // made first: its Awake sets GameManager.Instance before the others wake
+            gm.AddComponent<GameManager>();
             var players = gm.AddComponent<PlayerManager>();
             var levels = gm.AddComponent<LevelManager>();
 
             var track = Go("Track");
             track.AddComponent<LineRenderer>();
             for (int i = 0; i < Track.Length; i++) Attach<NavWaypoint>(Go("wp" + i, track.transform)).transform.position = Track[i];
-            var path = Attach<CurvePath>(track);
+            Attach<CurvePath>(track);
             Attach<CurveMeshifizer>(track);
             Attach<LaunchLights>(Attach<ParticleSystem>(Go("LaunchLights")).gameObject);
             for (int i = 0; i < 2; i++)
@@ -259,7 +259,7 @@ namespace Example
             var arrival = Trigger(Attach<StationTriggerArrivalSlowDown>(Go("StationArrival")).gameObject.AddComponent<BoxCollider>());
             arrival.transform.position = V(13, 0, -7.5f);
             arrival.size = V(10, 10, 10);
-            var landing = Attach<LandingTarget>(Go("LandingTarget"));
+            Attach<LandingTarget>(Go("LandingTarget"));
 
             var asteroid = Attach<RotatingAsteroid>(Go("Asteroid"));
             asteroid.gameObject.layer = AsteroidLayer;
@@ -288,8 +288,11 @@ namespace Example
             var hud = Attach<PlayerHudViewController>(Go("HUD", cam.transform, true));
             hud.transform.localPosition = V(0, 0, 2);
             hud.holoHudCanvasGrp = Add<CanvasGroup>("holoHud", hud.transform);
-            foreach (var name in new[] { "timeDisplay", "distanceDisplay", "alertDisplay", "driftDisplay" })
-                hud.GetType().GetField(name).SetValue(hud, Label(name, hud.holoHudCanvasGrp.transform, ""));
+            var holo = hud.holoHudCanvasGrp.transform;
+            hud.timeDisplay = Label("timeDisplay", holo, "");
+            hud.distanceDisplay = Label("distanceDisplay", holo, "");
+            hud.alertDisplay = Label("alertDisplay", holo, "");
+            hud.driftDisplay = Label("driftDisplay", holo, "");
             hud.ringAlert = Rect(Go("ringAlert", hud.transform, true));
             hud.ringAlert.gameObject.AddComponent<CanvasGroup>();
             Label("ringAlertText", hud.ringAlert, "BOOST!");
@@ -329,15 +332,11 @@ namespace Example
             planet.transform.position = V(150, -60, 300);
             planet.transform.localScale = Vector3.one * 80;
 
-            manager.playerManager = players;
-            manager.levelManager = levels;
-            players.player = player;
+            // The managers' references to the player, track and landing target are the scene's only ones (filled).
             players.startingBlocksPosition = start;
             players.orbitingDriveinPosition = orbit;
             levels.levelName = PlanetNames[level];
             levels.levelId = level;
-            levels.trackPath = path;
-            levels.landingTarget = landing;
             levels.arrivalSpeed = 5;
             levels.driftDistance = 20;
         }
@@ -485,7 +484,7 @@ namespace Example
             var fields = new List<FieldInfo>();
             for (var t = target.GetType(); t != null && t.Assembly == game; t = t.BaseType)
                 fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(f => (f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField))) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
+                    .Where(f => (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(SerializeField))) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
             foreach (var f in fields.OrderBy(f => IsContainer(f) ? 0 : 1))
             {
                 Type type = f.FieldType;
@@ -501,7 +500,7 @@ namespace Example
                     if (IsContainer(f) && o != null) parent = o is GameObject g ? g.transform : ((Component)o).transform;
                 }
                 else if (typeof(Object).IsAssignableFrom(type)) { if (value as Object == null) f.SetValue(target, Blank(type)); }
-                else if (!nested && type.IsClass && type.IsSerializable && type.Assembly == game)
+                else if (!nested && type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly == game)
                 {
                     if (value == null) f.SetValue(target, value = Activator.CreateInstance(type, true));
                     Fill(value, parent, f.Name + ".", true);
