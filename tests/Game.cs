@@ -23,13 +23,14 @@ namespace Tests
         public readonly Runner Runner;
         readonly string prefs = Path.GetTempFileName();
 
-        // terms: the terms were accepted before (HowTo's Start goes straight on); prefs: PlayerPrefs to start with.
-        public Game(bool terms = true, bool noGyro = false, Dictionary<string, object> prefs = null)
+        // terms: the terms were accepted before (HowTo's Start goes straight on); prefs: PlayerPrefs to start with;
+        // backend: another address (one where nothing answers).
+        public Game(bool terms = true, bool noGyro = false, Dictionary<string, object> prefs = null, string backend = null)
         {
             var start = new Dictionary<string, object>(prefs ?? new Dictionary<string, object>());
             if (terms) { start["gdrpUpdate"] = 1; start["accept_conditions"] = 1; }
             File.WriteAllText(this.prefs, JsonSerializer.Serialize(start));
-            Runner = new Runner(new Settings { BackendUrl = Url, PlayerPrefsPath = this.prefs, NoGyroscope = noGyro }, false);
+            Runner = new Runner(new Settings { BackendUrl = backend ?? Url, PlayerPrefsPath = this.prefs, NoGyroscope = noGyro }, false);
             Runner.Start();
         }
 

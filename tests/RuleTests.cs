@@ -49,6 +49,24 @@ namespace Tests
         }
 
         [Fact]
+        public void BackendDownShowsTheServiceAlertInMenuAndLeaderboard()
+        {
+            var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            using var g = new Game(prefs: Prefs(("hash", "some-hash"), ("validated", 1), ("gamemode", "campaign")), backend: "http://127.0.0.1:" + port);
+            g.Do("wait 5", "click startButton", "wait 2.5");
+            var service = LabelManager.GetLabel("error_service").Replace("\n", " | ");
+            Assert.Contains("Text label: " + service, g.Screen);
+            g.Do("click okButton", "wait 1", "click leaderboardButton", "wait 1.5");
+            Assert.Contains("Text label: " + service, g.Screen);
+            g.Do("click okButton", "wait 1.5");
+            Assert.Contains("Button playButton", g.Screen);
+            Assert.Equal("some-hash", PlayerPrefs.GetString("hash"));
+        }
+
+        [Fact]
         public void FormValidationCountsInvalidFieldsAndShowsTheFirstTip()
         {
             InputField Field(string text) { var f = new GameObject("f").AddComponent<InputField>(); f.text = text; return f; }
