@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float smoothDeltaTime => deltaTime;
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -66,7 +65,6 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage => Host.Language;
         public static void Quit() => Host.QuitRequested = true;
@@ -110,7 +108,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
     }
 
@@ -135,7 +132,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool touchSupported => false;
-        public static int touchCount => 0;
         public static Touch[] touches => new Touch[0];
         public static Gyroscope gyro { get; } = new Gyroscope();
 
@@ -192,9 +188,6 @@ namespace UnityEngine.XR
 
 namespace UnityEngine.Assertions
 {
-    public static class Assert
-    {
-        public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed. " + message); }
-        public static void IsNotNull(object value, string message = null) => IsTrue(value != null && !(value is Object o && o == null), message);
-    }
+    // PlayerHudViewController only imports the namespace.
+    public static class Assert { }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class Host
     {
-        internal class Invocation { public MonoBehaviour owner; public string method; public float due, repeat; }
+        internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 
         internal static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -282,8 +282,8 @@ namespace UnityEngine
             foreach (var inv in invocations.ToArray())
             {
                 if (inv.due > Time.time || !invocations.Contains(inv)) continue;
-                if (inv.owner.destroyed) { invocations.Remove(inv); continue; }
-                if (inv.repeat > 0) inv.due += inv.repeat; else invocations.Remove(inv);
+                invocations.Remove(inv);
+                if (inv.owner.destroyed) continue;
                 if (FindMethod(inv.owner.GetType(), inv.method) == null)
                     Debug.LogError($"Trying to Invoke method: {inv.owner.GetType().Name}.{inv.method} couldn't be called.");
                 else Send(inv.owner, inv.method);
@@ -407,7 +407,6 @@ namespace UnityEngine.SceneManagement
     // Loads happen at the end of the frame (Host.Step).
     public static class SceneManager
     {
-        public static int sceneCountInBuildSettings => Host.scenes.Count;
         public static Scene GetActiveScene() => new Scene { buildIndex = Host.activeScene };
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);

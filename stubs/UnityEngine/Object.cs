@@ -23,7 +23,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
@@ -191,7 +190,6 @@ namespace UnityEngine
                 else if (live) { live = false; Host.Send(this, "OnDisable"); }
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -213,14 +211,10 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
         public void StopCoroutine(string methodName) { foreach (var c in Host.coroutines) if (c.owner == this && c.Name == methodName) c.done = true; }
-        public void StopAllCoroutines() { foreach (var c in Host.coroutines) if (c.owner == this) c.done = true; }
 
         public void Invoke(string methodName, float time) => Host.invocations.Add(new Host.Invocation { owner = this, method = methodName, due = Time.time + time });
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-            => Host.invocations.Add(new Host.Invocation { owner = this, method = methodName, due = Time.time + time, repeat = repeatRate });
         public void CancelInvoke() => Host.invocations.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Host.invocations.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Host.invocations.Exists(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object

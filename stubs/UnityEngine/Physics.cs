@@ -47,7 +47,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public bool smoothSphereCollisions { get; set; }
-        public bool convex { get; set; }
     }
 
     public class Rigidbody : Component
@@ -94,7 +93,6 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public static class Physics

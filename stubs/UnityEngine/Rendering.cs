@@ -22,8 +22,6 @@ namespace UnityEngine
         }
 
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         float aspectValue = -1;
         public float aspect { get => aspectValue > 0 ? aspectValue : (float)Screen.width / Screen.height; set => aspectValue = value; }
         public void ResetAspect() => aspectValue = -1;
@@ -42,7 +40,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
     }
 
     public class Texture : Object
@@ -58,8 +55,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public bool LoadImage(byte[] bytes) { data = bytes; return bytes != null && bytes.Length > 0; }
         public byte[] EncodeToJPG() => data ?? new byte[0];
-        public byte[] EncodeToPNG() => data ?? new byte[0];
-        public void Apply() { }
     }
 
     public class Sprite : Object
@@ -83,7 +78,6 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
         public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
     }
 
     public class Renderer : Component
@@ -91,7 +85,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public class MeshRenderer : Renderer { }
@@ -124,11 +117,6 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float startLifetime { get; set; }
-            public float remainingLifetime { get; set; }
-            public Color startColor { get; set; }
-            public float startSize { get; set; }
         }
 
         public struct EmitParams
@@ -145,16 +133,10 @@ namespace UnityEngine
         public int particleCount => particles.Count;
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Clear() => particles.Clear();
-        public void Emit(int count) => Emit(new EmitParams { startLifetime = 5f, startColor = Color.white, startSize = 1f }, count);
         public void Emit(EmitParams p, int count)
         {
             for (int i = 0; i < count; i++)
-                particles.Add(new Particle
-                {
-                    position = p.position, velocity = p.velocity, startLifetime = p.startLifetime,
-                    remainingLifetime = p.startLifetime, startColor = p.startColor, startSize = p.startSize
-                });
+                particles.Add(new Particle { position = p.position });
         }
         public int GetParticles(Particle[] buffer)
         {
@@ -180,8 +162,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; }
         [NonSerialized] float start, end = -1;
         public bool isPlaying => end >= 0 && Time.time >= start && (loop || Time.time <= end);
         public void Play() => PlayDelayed(0);
@@ -192,7 +172,6 @@ namespace UnityEngine
             end = start + clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch));
             Debug.Log("Sound: " + clip.name);
         }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { if (oneShot != null) Debug.Log("Sound: " + oneShot.name); }
         public void Stop() => end = -1;
     }
 
@@ -202,7 +181,6 @@ namespace UnityEngine
         public static Color color { get; set; }
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }

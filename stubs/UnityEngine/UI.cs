@@ -39,7 +39,6 @@ namespace UnityEngine.EventSystems
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
-        public virtual bool IsActive() => isActiveAndEnabled;
     }
 }
 
@@ -49,13 +48,11 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
-        public Camera worldCamera { get; set; }
     }
 }
 
@@ -81,7 +78,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
     }
 
     public class RawImage : MaskableGraphic
@@ -107,12 +103,10 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         string m_Text = "";
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public string text
         {
             get => m_Text;
@@ -158,8 +152,6 @@ namespace UnityEngine.UI
         {
             if (captionText != null) captionText.text = m_Value < options.Count ? options[m_Value].text : "";
         }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
     }
 
     [RequireComponent(typeof(RectTransform))]

@@ -43,8 +43,6 @@ namespace UnityEngine
         public string url { get; }
         public byte[] bytes { get; } = new byte[0];
         public string error { get; }
-        public bool isDone => true;
-        public float progress => 1f;
         public string text => Encoding.UTF8.GetString(bytes);
 
         public WWW(string url) : this(url, null) { }
