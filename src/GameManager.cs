@@ -57,8 +57,6 @@ public class GameManager : MonoBehaviour
         get
         {
             if (playerManager == null)
-                playerManager = GetComponent<PlayerManager>();
-            if (playerManager == null)
                 playerManager = FindObjectOfType<PlayerManager>();
             return playerManager;
         }
@@ -68,8 +66,6 @@ public class GameManager : MonoBehaviour
     {
         get
         {
-            if (levelManager == null)
-                levelManager = GetComponent<LevelManager>();
             if (levelManager == null)
                 levelManager = FindObjectOfType<LevelManager>();
             return levelManager;

@@ -16,7 +16,6 @@ public class SecretCodePanel : MonoBehaviour
 	public Text messageField;
 
 	private string checkedCode = string.Empty;
-	private bool checking;
 
 	void Awake()
 	{
@@ -38,7 +37,7 @@ public class SecretCodePanel : MonoBehaviour
 
 	void OnOkButton()
 	{
-		if (checking) {
+		if (!okButton.interactable) {
 			return;
 		}
 		checkedCode = codeField.text.Trim ();
@@ -50,7 +49,6 @@ public class SecretCodePanel : MonoBehaviour
 			messageField.text = LabelManager.GetLabel ("error_service");
 			return;
 		}
-		checking = true;
 		okButton.interactable = false;
 		messageField.text = string.Empty;
 		RegisterKit.CheckSecretCode (checkedCode, OnCheckSuccess, OnCheckError);
@@ -58,7 +56,6 @@ public class SecretCodePanel : MonoBehaviour
 
 	void OnCheckSuccess(Hashtable res)
 	{
-		checking = false;
 		okButton.interactable = true;
 		PlayerPrefs.SetString ("secretcode", checkedCode);
 		PlayerPrefs.Save ();
@@ -70,7 +67,6 @@ public class SecretCodePanel : MonoBehaviour
 
 	void OnCheckError(Hashtable res)
 	{
-		checking = false;
 		okButton.interactable = true;
 		bool serviceError = res ["status"] != null && res ["status"].ToString () == "error";
 		messageField.text = LabelManager.GetLabel (serviceError ? "error_service" : "error_secretcode");

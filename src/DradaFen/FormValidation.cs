@@ -93,25 +93,17 @@ namespace DradaFen
             }
         }
 
+        // The field's own Image, else its text.
         static Graphic GetGraphic(Entry entry)
         {
-            if (entry.dropdown != null)
-            {
-                Image image = entry.dropdown.GetComponent<Image>();
-                if (image != null)
-                    return image;
-                return entry.dropdown.captionText;
-            }
+            Component field = entry.dropdown != null ? (Component)entry.dropdown : entry.input;
+            if (field == null)
+                return null;
 
-            if (entry.input != null)
-            {
-                Image image = entry.input.GetComponent<Image>();
-                if (image != null)
-                    return image;
-                return entry.input.textComponent;
-            }
-
-            return null;
+            Image image = field.GetComponent<Image>();
+            if (image != null)
+                return image;
+            return entry.dropdown != null ? entry.dropdown.captionText : entry.input.textComponent;
         }
     }
 }
