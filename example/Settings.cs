@@ -8,19 +8,14 @@ namespace Example
         public string BackendUrl = "http://127.0.0.1:8085";
         public bool NoGyroscope;
         public string PlayerPrefsPath = "playerprefs.json";
-        public string ImagePath; // the file the phone's picture picker hands back (null: MobileKit's own setting)
+        public string ImagePath; // the file the phone's picture picker hands back (null: the user picks nothing)
 
-        public const string Usage = "usage: Example [--backend URL] [--no-gyro] [--prefs FILE] [--image FILE]"
-            + " (environment: GAME_BACKEND, GAME_NO_GYRO=1, PLAYERPREFS_FILE, MOBILEKIT_IMAGE)";
+        public const string Usage = "usage: Example [--backend URL] [--no-gyro] [--prefs FILE] [--image FILE]";
 
-        // Environment first, then the command line; throws ArgumentException on a bad option.
+        // The command line; throws ArgumentException on a bad option.
         public static Settings Parse(string[] args)
         {
             var s = new Settings();
-            string Env(string name) => Environment.GetEnvironmentVariable(name) is string v && v != "" ? v : null;
-            s.BackendUrl = Env("GAME_BACKEND") ?? s.BackendUrl;
-            s.NoGyroscope = Env("GAME_NO_GYRO") == "1";
-            s.PlayerPrefsPath = Env("PLAYERPREFS_FILE") ?? s.PlayerPrefsPath;
             for (int i = 0; i < args.Length; i++)
             {
                 string Value() => i + 1 < args.Length ? args[++i] : throw new ArgumentException("missing value after " + args[i]);

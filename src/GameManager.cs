@@ -30,8 +30,6 @@ public class GameManager : MonoBehaviour
 
     public PlayerManager playerManager;
     public LevelManager levelManager;
-    public float maxRaceTime = 600f;
-    public string timeoutLabelId = "game_end_gameover_timeout";
 
     public string GameOverMessage;
 
@@ -119,7 +117,7 @@ public class GameManager : MonoBehaviour
         switch (currentState)
         {
             case GameState.START_RACE:
-                Timer.StartTimer(maxRaceTime, OnRaceTimeout, null);
+                Timer.StartTimer(float.MaxValue, null, null);
                 RegisterKit.StartSession(LevelManager.LevelId,
                     r => Debug.Log("GameManager: StartSession ok, " + r["status"]),
                     r => Debug.Log("GameManager: StartSession failed, " + r["status"]));
@@ -138,13 +136,5 @@ public class GameManager : MonoBehaviour
 
         if (GameStateChanged != null)
             GameStateChanged(currentState);
-    }
-
-    private void OnRaceTimeout()
-    {
-        if (currentState != GameState.START_RACE && currentState != GameState.IN_RACE)
-            return;
-        GameOverMessage = LabelManager.GetLabel(timeoutLabelId).ToUpper();
-        CurrentState = GameState.GAME_OVER;
     }
 }

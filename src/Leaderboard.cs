@@ -57,7 +57,7 @@ public class LeaderBoard : MonoBehaviour
 
         hasRanking = (position == -1 || position > maxPlayers) ? false : true;
 
-        LeaderBoardRow[] rows = content.GetComponentsInChildren<LeaderBoardRow>();
+        LeaderBoardRow[] rows = content.GetComponentsInChildren<LeaderBoardRow>(true);
 
         foreach (LeaderBoardRow row in rows)
         {

@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class RectTransformSnapshot
 {
-    public RectTransform target;
     public Vector3 localPosition;
 }
 
@@ -11,11 +10,9 @@ public class RectTransformSnapshotCache
 {
     private readonly Dictionary<RectTransform, RectTransformSnapshot> snapshots = new Dictionary<RectTransform, RectTransformSnapshot>();
 
-    public RectTransformSnapshot Add(RectTransform rt)
+    public void Add(RectTransform rt)
     {
-        var snapshot = new RectTransformSnapshot { target = rt, localPosition = rt.localPosition };
-        snapshots[rt] = snapshot;
-        return snapshot;
+        snapshots[rt] = new RectTransformSnapshot { localPosition = rt.localPosition };
     }
 
     public RectTransformSnapshot GetSnapshotFor(RectTransform rt)

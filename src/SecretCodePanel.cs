@@ -37,9 +37,6 @@ public class SecretCodePanel : MonoBehaviour
 
 	void OnOkButton()
 	{
-		if (!okButton.interactable) {
-			return;
-		}
 		checkedCode = codeField.text.Trim ();
 		if (checkedCode == string.Empty) {
 			messageField.text = LabelManager.GetLabel ("label_fieldrequired");

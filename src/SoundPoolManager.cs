@@ -34,7 +34,7 @@ public class SoundPoolManager : MonoBehaviour
     {
         if (instance != null && instance != this)
         {
-            Destroy(this);
+            DestroyImmediate(gameObject);
             return;
         }
         instance = this;

@@ -5,7 +5,7 @@ public class TimeUtils
 {
     public static string ConvertTime(float tm)
     {
-        TimeSpan t = TimeSpan.FromSeconds((double)tm);
+        TimeSpan t = TimeSpan.FromMilliseconds(Math.Round(tm * 1000.0));
         string formatted = t.ToString(@"mm\:ss\:ff");
 
         return formatted;

@@ -7,7 +7,7 @@ using System.Text.Json;
 
 public class JSON
 {
-    // Hashtable/IDictionary -> object, ArrayList/IList -> array, string, numbers, bool, null; anything else as its ToString().
+    // Hashtable/IDictionary -> object, string, int: what the kit sends.
     public static string Encode(object value)
     {
         using var ms = new MemoryStream();
@@ -32,26 +32,13 @@ public class JSON
     {
         switch (v)
         {
-            case null: w.WriteNullValue(); break;
             case string s: w.WriteStringValue(s); break;
-            case bool b: w.WriteBooleanValue(b); break;
-            case float f when float.IsFinite(f): w.WriteNumberValue(f); break;
-            case double d when double.IsFinite(d): w.WriteNumberValue(d); break;
-            case float or double: w.WriteNullValue(); break;
-            case decimal m: w.WriteNumberValue(m); break;
-            case ulong u: w.WriteNumberValue(u); break;
-            case sbyte or byte or short or ushort or int or uint or long: w.WriteNumberValue(System.Convert.ToInt64(v)); break;
+            case int i: w.WriteNumberValue(i); break;
             case IDictionary dict:
                 w.WriteStartObject();
                 foreach (DictionaryEntry e in dict) { w.WritePropertyName(e.Key.ToString()); Write(w, e.Value); }
                 w.WriteEndObject();
                 break;
-            case IEnumerable list:
-                w.WriteStartArray();
-                foreach (var item in list) Write(w, item);
-                w.WriteEndArray();
-                break;
-            default: w.WriteStringValue(v.ToString()); break;
         }
     }
 

@@ -77,30 +77,35 @@ namespace Tests
         {
             using var g = ToRace();
             var sounds = new System.Collections.Generic.List<string>();
-            Application.logMessageReceived += (text, trace, type) => sounds.Add(text);
-            g.Do("wait 6");
-            var screen = g.Screen;
-            Assert.Contains("Text openingLevelNameTx: VESTA", screen);
-            Assert.Contains("Text openingBestTimeDisplayTx: -- : -- : --", screen);
-            Launch(g);
-            Assert.True(GameObject.Find("ring1") == null);
-            Assert.Matches(@"Text timeDisplay: 00:\d\d:\d\d", g.Screen);
-            Assert.Matches(@"Text distanceDisplay: 0\.\d\d KM", g.Screen);
-            var asteroid = GameObject.Find("Asteroid");
-            g.Do("wait 3", "look wp2", "wait 3", "look wp3", "wait 3", "look wp4", "wait 4", "look Asteroid", "wait 3");
-            Assert.Equal(20, asteroid.layer);
-            Assert.Contains("Sound: asteroid_impact", sounds);
-            g.Do("look wp4", "wait 2", "look wp5", "wait 3", "look wp0", "wait 7");
-            Assert.Equal(GameState.BACK_TO_PITSTOP, GameManager.Instance.CurrentState);
-            screen = g.Screen;
-            Assert.Contains("Text statusText: " + LabelManager.GetLabel("game_end_gameover_achievedgoal").ToUpper(), screen);
-            int best = PlayerPrefs.GetInt("scoreL1");
-            Assert.Equal(best, (int)(GameManager.Instance.ElaspedTime * 1000));
-            Assert.Contains("Text scoreText: " + TimeUtils.ConvertTime(best / 1000f), screen);
-            g.Do("wait 2");
-            Assert.Contains("Sound: foodbot1", sounds);
-            g.Do("look changeLevelBtn", "wait 3");
-            Assert.Equal("VRLevelSelector", g.Scene);
+            Application.LogCallback log = (text, trace, type) => sounds.Add(text);
+            Application.logMessageReceived += log;
+            try
+            {
+                g.Do("wait 6");
+                var screen = g.Screen;
+                Assert.Contains("Text openingLevelNameTx: VESTA", screen);
+                Assert.Contains("Text openingBestTimeDisplayTx: -- : -- : --", screen);
+                Launch(g);
+                Assert.True(GameObject.Find("ring1") == null);
+                Assert.Matches(@"Text timeDisplay: 00:\d\d:\d\d", g.Screen);
+                Assert.Matches(@"Text distanceDisplay: 0\.\d\d KM", g.Screen);
+                var asteroid = GameObject.Find("Asteroid");
+                g.Do("wait 3", "look wp2", "wait 3", "look wp3", "wait 3", "look wp4", "wait 4", "look Asteroid", "wait 3");
+                Assert.Equal(20, asteroid.layer);
+                Assert.Contains("Sound: asteroid_impact", sounds);
+                g.Do("look wp4", "wait 2", "look wp5", "wait 3", "look wp0", "wait 7");
+                Assert.Equal(GameState.BACK_TO_PITSTOP, GameManager.Instance.CurrentState);
+                screen = g.Screen;
+                Assert.Contains("Text statusText: " + LabelManager.GetLabel("game_end_gameover_achievedgoal").ToUpper(), screen);
+                int best = PlayerPrefs.GetInt("scoreL1");
+                Assert.Equal(best, (int)(GameManager.Instance.ElaspedTime * 1000));
+                Assert.Contains("Text scoreText: " + TimeUtils.ConvertTime(best / 1000f), screen);
+                g.Do("wait 2");
+                Assert.Contains("Sound: foodbot1", sounds);
+                g.Do("look changeLevelBtn", "wait 3");
+                Assert.Equal("VRLevelSelector", g.Scene);
+            }
+            finally { Application.logMessageReceived -= log; }
         }
 
         [Fact]

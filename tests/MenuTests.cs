@@ -73,9 +73,9 @@ namespace Tests
         [Fact]
         public void FreePlanetShowsBestTimeAndOpensItsLevel()
         {
-            using var g = new Game(prefs: Prefs(("lastLevel", 2), ("scoreL2", 65430))).ToMainMenu();
+            using var g = new Game(prefs: Prefs(("lastLevel", 2), ("scoreL2", 27380))).ToMainMenu();
             var screen = g.Screen;
-            Assert.Contains("Text levelScoreField: YOUR BEST TIME : 01:05:43", screen);
+            Assert.Contains("Text levelScoreField: YOUR BEST TIME : 00:27:38", screen);
             Assert.Contains("Button playButton: PLAY", screen);
             Assert.DoesNotContain("Image lock", screen);
             g.Do("click playButton", "wait 1.5");
@@ -143,13 +143,15 @@ namespace Tests
             g.Do("click leaderboardButton", "wait 1.5");
             var screen = g.Screen;
             Assert.Contains("Text positionField: 001.", screen);
-            Assert.Contains("Text usernameField: " + LeetConverter.ToLeet("Another", 30), screen);
+            Assert.Contains("Text usernameField: Anoth3r", screen);
             Assert.Contains("Text timeField: 00:45:00", screen);
             Assert.Contains("RANK", screen);
             Assert.DoesNotContain("Button playButton", screen);
             g.Do("click leaderboardBackButton", "wait 1.5");
             Assert.Contains("Button playButton: PLAY", g.Screen);
             Assert.DoesNotContain("positionField", g.Screen);
+            g.Do("click leaderboardButton", "wait 1.5");
+            Assert.Equal(screen, g.Screen); // no row doubled
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InOutSine, OutQuad, InOutQuart, OutExpo, InBack, OutBack }
+    public enum Ease { Unset, Linear, InOutQuart, OutExpo, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
     public enum LogBehaviour { Default, Verbose, ErrorsOnly }
 
@@ -61,8 +61,6 @@ namespace DG.Tweening
             const float c1 = 1.70158f, c3 = c1 + 1f;
             switch (ease)
             {
-                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * f) - 1f) / 2f;
-                case Ease.OutQuad: return 1f - (1f - f) * (1f - f);
                 case Ease.InOutQuart: return f < 0.5f ? 8f * f * f * f * f : 1f - Mathf.Pow(-2f * f + 2f, 4f) / 2f;
                 case Ease.OutExpo: return f >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * f);
                 case Ease.InBack: return c3 * f * f * f - c1 * f * f;
@@ -102,8 +100,8 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
             => Make(null, getter, setter, endValue, duration, (a, b, f) => a + (b - a) * f, (a, b) => a + b);
 
-        // Kills the tweens whose target or id is targetOrId; with complete, they jump to their end and call OnComplete.
-        public static int Kill(object targetOrId, bool complete = false)
+        // Kills the tweens whose target or id is targetOrId.
+        public static int Kill(object targetOrId)
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
@@ -111,7 +109,6 @@ namespace DG.Tweening
                 if (t.killed || targetOrId == null || !(ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId))) continue;
                 n++;
                 t.killed = true;
-                if (complete) Run(t, t.Finish);
             }
             tweens.RemoveAll(t => t.killed);
             return n;

@@ -27,10 +27,9 @@ namespace DG.Tweening
             => F(t, () => t.localScale.x, x => { var s = t.localScale; s.x = x; t.localScale = s; }, endValue, duration);
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false)
-            => V2(t, () => t.anchoredPosition, v => t.anchoredPosition = snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v, endValue, duration);
+            => V2(t, () => t.anchoredPosition, v => t.anchoredPosition = v, endValue, duration);
         public static Tweener DOAnchorPos3D(this RectTransform t, Vector3 endValue, float duration, bool snapping = false)
-            => V3(t, () => t.anchoredPosition3D,
-                v => t.anchoredPosition3D = snapping ? new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z)) : v, endValue, duration);
+            => V3(t, () => t.anchoredPosition3D, v => t.anchoredPosition3D = v, endValue, duration);
 
         public static Tweener DOColor(this Image t, Color endValue, float duration)
             => DOTween.Make(t, () => t.color, c => t.color = c, endValue, duration, Lerp, (a, b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a));
@@ -64,6 +63,6 @@ namespace DG.Tweening
             return tw;
         }
 
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target);
     }
 }

@@ -6,14 +6,8 @@ public enum MobileKitImageFormat { Cropped, Original }
 
 public static class MobileKit
 {
-    static string imagePath;
-
-    // The picked image's path; unless set, the environment variable MOBILEKIT_IMAGE. Empty or unset: the user picks nothing.
-    public static string ImagePath
-    {
-        get => imagePath ?? Environment.GetEnvironmentVariable("MOBILEKIT_IMAGE");
-        set => imagePath = value;
-    }
+    // The picked image's path. Empty or unset: the user picks nothing.
+    public static string ImagePath { get; set; }
 
     public static void OpenImagePicker(MobileKitAction action, MobileKitImageFormat format, Action<string> callback)
     {

@@ -23,7 +23,7 @@ namespace Server
 
         class FbUser
         {
-            public string Id, Name, Email, Picture;
+            public string Id, Name, Email;
             public List<string[]> Feed = new List<string[]>(); // message, link
         }
 
@@ -100,7 +100,7 @@ namespace Server
                 return new Reply(200, bytes.Length > 1 && bytes[0] == 0x89 && bytes[1] == 'P' ? "image/png" : "image/jpeg", bytes);
             }
             if (path == "/php/services/facebook/login.php")
-                return FacebookLogin(query["state"], query["name"], query["email"], query["picture"]);
+                return FacebookLogin(query["state"], query["name"], query["email"]);
             if (path == "/php/services/facebook/token.php")
             {
                 string token = null;
@@ -113,7 +113,7 @@ namespace Server
         }
 
         // A person's browser opens login.php with the game's state; the game then polls token.php with it.
-        Reply FacebookLogin(string state, string name, string email, string picture)
+        Reply FacebookLogin(string state, string name, string email)
         {
             if (string.IsNullOrEmpty(state) || string.IsNullOrEmpty(name) || string.IsNullOrEmpty(email))
                 return Text(400, "text/html", "<html><body>Missing state, name or email.</body></html>");
@@ -122,7 +122,6 @@ namespace Server
                 if (!fbUsers.TryGetValue(email, out FbUser user))
                     fbUsers[email] = user = new FbUser { Id = (100000000000001L + fbUsers.Count).ToString(), Email = email };
                 user.Name = name;
-                user.Picture = picture ?? user.Picture ?? "";
                 string token = Guid.NewGuid().ToString("N");
                 stateTokens[state] = token;
                 tokens[token] = user;
@@ -134,7 +133,6 @@ namespace Server
         Reply Graph(bool post, string path, NameValueCollection query, Dictionary<string, string> form)
         {
             List<string> parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries).ToList();
-            if (parts.Count > 0 && Regex.IsMatch(parts[0], @"^v\d")) parts.RemoveAt(0); // optional version, e.g. v2.10
             string route = string.Join("/", parts), token = query["access_token"] ?? form.GetValueOrDefault("access_token");
             lock (gate)
             {
@@ -142,15 +140,13 @@ namespace Server
                     return GraphError(400, "Invalid OAuth access token.", 190);
                 if (!post && route == "me")
                 {
-                    string[] names = user.Name.Split(' ', 2);
                     Obj me = new Obj();
-                    foreach (string field in (query["fields"] ?? "id,name").Split(',').Select(f => f.Trim()))
+                    foreach (string field in query["fields"].Split(',').Select(f => f.Trim()))
                     {
                         object value = field switch
                         {
                             "id" => user.Id, "name" => user.Name, "email" => user.Email,
-                            "first_name" => names[0], "last_name" => names.Length > 1 ? names[1] : "",
-                            "picture" => new Obj { ["data"] = new Obj { ["url"] = user.Picture } },
+                            "picture" => new Obj { ["data"] = new Obj { ["url"] = "" } },
                             "age_range" => new Obj { ["min"] = 18 },
                             _ => null, // fields not granted are left out, as Facebook does
                         };

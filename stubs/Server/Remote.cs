@@ -19,7 +19,6 @@ namespace Server
             public string Hash, Email, Password, Username, Picture, AccountType;
             public bool Deleted;
             public int[] Best = new int[Levels]; // best time in ms per level, 0 when none
-            public Dictionary<string, string> Fields = new Dictionary<string, string>(); // other fields sent at registration
         }
 
         readonly List<Account> accounts = new List<Account>();
@@ -61,7 +60,7 @@ namespace Server
             if (hash == "") return Answer(true, "nohash", "No hash given.");
             Account account = Live(hash);
             if (account == null) return Answer(true, "notfound", "No account for this hash.");
-            Obj data = account.Fields.ToDictionary(f => f.Key, f => (object)f.Value);
+            Obj data = new Obj();
             data["hash"] = account.Hash;
             data["username"] = account.Username;
             data["email"] = account.Email;
@@ -102,8 +101,6 @@ namespace Server
             return Answer(true, "success", "Account deleted.");
         }
 
-        static readonly string[] NotKept = { "email", "password", "username", "name", "picture", "code", "hash", "accounttype" };
-
         // By e-mail (with password, and a picture as file_data) or by Facebook (fields mapped from the Graph profile).
         Obj Register(Dictionary<string, string> p, string type, byte[] picture)
         {
@@ -125,8 +122,6 @@ namespace Server
             {
                 if (field.Key.StartsWith("scoreL") && int.TryParse(field.Key.Substring(6), out int level) && level >= 0 && level < Levels)
                     account.Best[level] = Int(field.Value, out int ms) && ms > 0 ? ms : 0;
-                else if (!NotKept.Contains(field.Key))
-                    account.Fields[field.Key] = field.Value ?? "";
             }
             accounts.Add(account);
             return Answer(true, type == "email" ? "success" : "newuser", "Account created.", ("hash", account.Hash));

@@ -1,6 +1,5 @@
 // Stand-in of Unity's PlayerPrefs (a JSON file) and Resources.Load (JSON data beside the program): plain replacement, Unity can't run here.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -19,7 +18,7 @@ namespace UnityEngine
 
         internal static string FilePath
         {
-            get => path ??= Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") is string p && p != "" ? p : "playerprefs.json";
+            get => path ??= "playerprefs.json";
             set { path = value; data = null; }
         }
 
@@ -81,11 +80,10 @@ namespace UnityEngine
     // Load: a ScriptableObject of the asked type, its public fields filled from Resources/<path>.json beside the program.
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
-            if (!File.Exists(file) || !typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance)) return null;
+            if (!File.Exists(file)) return null;
             using var doc = JsonDocument.Parse(File.ReadAllText(file));
             var so = (ScriptableObject)Activator.CreateInstance(systemTypeInstance, true);
             Fill(so, doc.RootElement);
@@ -107,23 +105,14 @@ namespace UnityEngine
             if (e.ValueKind == JsonValueKind.Null || typeof(Object).IsAssignableFrom(t))
                 return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (t == typeof(string)) return e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetRawText();
-            if (t == typeof(bool)) return e.ValueKind == JsonValueKind.True;
-            if (t.IsEnum) return e.ValueKind == JsonValueKind.String ? Enum.Parse(t, e.GetString(), true) : Enum.ToObject(t, e.GetInt32());
-            if (t.IsPrimitive) return System.Convert.ChangeType(e.GetDouble(), t, CultureInfo.InvariantCulture);
-            if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+            if (t.IsArray)
             {
-                var elem = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                var elem = t.GetElementType();
                 var items = new List<object>();
                 if (e.ValueKind == JsonValueKind.Array) foreach (var x in e.EnumerateArray()) items.Add(Convert(x, elem));
-                if (t.IsArray)
-                {
-                    var a = Array.CreateInstance(elem, items.Count);
-                    for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
-                    return a;
-                }
-                var list = (IList)Activator.CreateInstance(t);
-                foreach (var x in items) list.Add(x);
-                return list;
+                var a = Array.CreateInstance(elem, items.Count);
+                for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+                return a;
             }
             var obj = Activator.CreateInstance(t, true);
             Fill(obj, e);

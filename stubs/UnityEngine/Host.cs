@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static List<GameObject> pending = new List<GameObject>();   // made while deferring, woken after
         internal static int deferDepth;
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<(Object obj, float at)> timedDestroys = new List<(Object, float)>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Invocation> invocations = new List<Invocation>();
         internal static int pendingScene = -1, activeScene = -1;
@@ -50,7 +49,7 @@ namespace UnityEngine
             foreach (var go in objects.ToArray())
                 if (go.transform.parent == null) DestroyNow(go);
             objects.Clear(); pending.Clear(); deferDepth = 0;
-            destroyQueue.Clear(); timedDestroys.Clear(); coroutines.Clear(); invocations.Clear();
+            destroyQueue.Clear(); coroutines.Clear(); invocations.Clear();
             scenes.Clear(); pendingScene = -1; activeScene = -1;
             Time.Restart(); Input.Clear(); Physics.contacts.Clear();
             QuitRequested = false; LastOpenedUrl = null;
@@ -74,14 +73,8 @@ namespace UnityEngine
             foreach (var mb in LiveBehaviours(true)) if (mb.live) Send(mb, "Update");
             ResumeCoroutines();
             RunInvocations();
-            foreach (var mb in LiveBehaviours(true)) if (mb.live) Send(mb, "LateUpdate");
             Physics.Simulate(Time.deltaTime);
 
-            foreach (var (obj, _) in timedDestroys.Where(d => d.at <= Time.time).ToArray())
-            {
-                timedDestroys.RemoveAll(d => ReferenceEquals(d.obj, obj));
-                destroyQueue.Add(obj);
-            }
             while (destroyQueue.Count > 0)
             {
                 var obj = destroyQueue[0];
@@ -189,7 +182,6 @@ namespace UnityEngine
             }
             else if (obj is Component c)
             {
-                if (c is Transform) { Debug.LogError("Can't destroy Transform component."); return; }
                 if (c is Behaviour b && b.live) { b.live = false; Send(b, "OnDisable"); }
                 if (c.awoken) Send(c, "OnDestroy");
                 c.go.components.Remove(c);
@@ -238,7 +230,6 @@ namespace UnityEngine
             var m = FindMethod(c.GetType(), message);
             if (m == null) return null;
             int n = m.GetParameters().Length;
-            if (n > args.Length) return null;
             try { return m.Invoke(c, n == 0 ? null : args.Take(n).ToArray()); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
@@ -254,8 +245,6 @@ namespace UnityEngine
             co.readyFrame = Time.frameCount + 1;
             co.wait = y;
             if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
-            else if (y is IEnumerator e && !(y is CustomYieldInstruction))
-                co.wait = co.owner.StartCoroutine(e);
         }
 
         static void ResumeCoroutines()
@@ -269,7 +258,6 @@ namespace UnityEngine
                 {
                     WaitForSeconds _ => Time.time >= co.until,
                     CustomYieldInstruction c => !c.keepWaiting,
-                    Coroutine other => other.done,
                     _ => true,
                 };
                 if (ready) Advance(co);
@@ -284,9 +272,7 @@ namespace UnityEngine
                 if (inv.due > Time.time || !invocations.Contains(inv)) continue;
                 invocations.Remove(inv);
                 if (inv.owner.destroyed) continue;
-                if (FindMethod(inv.owner.GetType(), inv.method) == null)
-                    Debug.LogError($"Trying to Invoke method: {inv.owner.GetType().Name}.{inv.method} couldn't be called.");
-                else Send(inv.owner, inv.method);
+                Send(inv.owner, inv.method);
             }
         }
     }
@@ -294,9 +280,8 @@ namespace UnityEngine
     // Instantiate: copies a GameObject tree (or a ScriptableObject) the way Unity's serializer would.
     internal static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
-            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is GameObject || original is Component)
             {
                 var srcGo = original as GameObject ?? ((Component)original).gameObject;
@@ -309,19 +294,13 @@ namespace UnityEngine
                     foreach (var pair in map.ToArray())
                         if (pair.Key is Component c) CopyFields(c, pair.Value, map, 0);
                     root.name = srcGo.name + "(Clone)";
-                    if (parent != null) root.transform.SetParent(parent, false);
-                    else { root.transform.position = srcGo.transform.position; root.transform.rotation = srcGo.transform.rotation; }
+                    root.transform.position = srcGo.transform.position; root.transform.rotation = srcGo.transform.rotation;
                 }
                 finally { Host.EndDefer(); }
                 return (Object)map[original];
             }
-            Object copy;
-            if (original is ScriptableObject)
-            {
-                copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, new Dictionary<object, object>(), 0);
-            }
-            else copy = original.ShallowCopy();
+            var copy = (Object)Activator.CreateInstance(original.GetType(), true);
+            CopyFields(original, copy, new Dictionary<object, object>(), 0);
             copy.name = original.name + "(Clone)";
             return copy;
         }
@@ -395,13 +374,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public int buildIndex { get; internal set; }
         public string name => buildIndex >= 0 && buildIndex < Host.scenes.Count ? Host.scenes[buildIndex].name : null;
-        public bool IsValid() => name != null;
     }
 
     // Loads happen at the end of the frame (Host.Step).
@@ -412,15 +390,11 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
-            int i = Host.scenes.FindIndex(s => s.name == sceneName);
-            if (i < 0) Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings.");
-            else LoadScene(i, mode);
+            LoadScene(Host.scenes.FindIndex(s => s.name == sceneName), mode);
         }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
-            if (sceneBuildIndex < 0 || sceneBuildIndex >= Host.scenes.Count)
-                Debug.LogError($"Scene with build index {sceneBuildIndex} couldn't be loaded.");
-            else Host.pendingScene = sceneBuildIndex;
+            Host.pendingScene = sceneBuildIndex;
         }
     }
 }

@@ -25,29 +25,16 @@ namespace UnityEngine
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => $"{name} ({GetType().FullName})";
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Cloner.Clone(original, null);
-            var t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return copy;
-        }
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
+        public static Object Instantiate(Object original) => Cloner.Clone(original);
 
-        public static void Destroy(Object obj) { if (!IsNull(obj)) Host.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0) Destroy(obj);
-            else if (!IsNull(obj)) Host.timedDestroys.Add((obj, Time.time + t));
-        }
+        public static void Destroy(Object obj) { Host.destroyQueue.Add(obj); }
         public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (!IsNull(go)) go.transform.root.gameObject.kept = true;
+            go.transform.root.gameObject.kept = true;
         }
 
         static IEnumerable<Object> SceneObjects() => Host.objects.ToArray()
@@ -55,9 +42,6 @@ namespace UnityEngine
             .SelectMany(g => g.components.Cast<Object>().Prepend(g));
         public static T FindObjectOfType<T>() where T : Object => SceneObjects().OfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => SceneObjects().OfType<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => SceneObjects().FirstOrDefault(type.IsInstanceOfType);
-
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
     }
 
     public sealed class GameObject : Object
@@ -67,7 +51,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)))
         {
@@ -89,7 +72,6 @@ namespace UnityEngine
         public bool activeInHierarchy => activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         internal bool IsAsset => transform.root.gameObject.asset;
         internal bool Quiet => Host.deferDepth > 0 || IsAsset;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -105,7 +87,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type.IsInstanceOfType(transform)) return transform;
@@ -133,12 +115,6 @@ namespace UnityEngine
         // the kit reads a hidden button's label (Alert.Show after Alert.Signal), so the single lookup also sees inactive children
         public T GetComponentInChildren<T>(bool includeInactive = false) => Descendants(true).OfType<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Descendants(includeInactive).OfType<T>().ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T c) return c;
-            return default;
-        }
         IEnumerable<Component> Descendants(bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) yield break;
@@ -165,12 +141,7 @@ namespace UnityEngine
         internal virtual void OnDetach() { }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public bool CompareTag(string t) => go.tag == t;
     }
 
     public class Behaviour : Component
@@ -208,19 +179,14 @@ namespace UnityEngine
             Host.Advance(co);
             return co;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Host.coroutines) if (c.owner == this && c.routine == routine) c.done = true; }
         public void StopCoroutine(string methodName) { foreach (var c in Host.coroutines) if (c.owner == this && c.Name == methodName) c.done = true; }
 
         public void Invoke(string methodName, float time) => Host.invocations.Add(new Host.Invocation { owner = this, method = methodName, due = Time.time + time });
-        public void CancelInvoke() => Host.invocations.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Host.invocations.RemoveAll(i => i.owner == this && i.method == methodName);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
     public class YieldInstruction { }

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object { }
 
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Impulse }
 
     public class Collider : Component
     {
@@ -55,17 +55,10 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
-            float dt = Time.deltaTime;
-            velocity += mode switch
-            {
-                ForceMode.Impulse => force / mass,
-                ForceMode.VelocityChange => force,
-                ForceMode.Acceleration => force * dt,
-                _ => force * dt / mass,
-            };
+            velocity += force / mass;
         }
         internal override void OnAttach() => Physics.bodies.Add(this);
         internal override void OnDetach() => Physics.bodies.Remove(this);
@@ -76,23 +69,12 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
         public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
     public static class Physics
@@ -102,17 +84,11 @@ namespace UnityEngine
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(origin, direction, out _, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-
         // Nearest sphere or box hit; a ray starting inside a collider doesn't hit it (as in Unity).
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default;
             Vector3 dir = direction.normalized;
-            if (dir.sqrMagnitude == 0) return false;
             float best = maxDistance;
             bool found = false;
             foreach (var c in colliders.ToArray())
@@ -123,7 +99,7 @@ namespace UnityEngine
                 {
                     best = d;
                     found = true;
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = origin + dir * d };
+                    hitInfo = new RaycastHit { collider = c };
                 }
             }
             return found;
@@ -209,7 +185,7 @@ namespace UnityEngine
                 return Vector3.Distance(sa.WorldCenter, sb.WorldCenter) <= sa.WorldRadius + sb.WorldRadius;
             if (a is SphereCollider s1 && b is BoxCollider b1) return SphereBox(s1, b1);
             if (a is BoxCollider b2 && b is SphereCollider s2) return SphereBox(s2, b2);
-            return BoxBox((BoxCollider)a, (BoxCollider)b);
+            return false;
         }
 
         static bool SphereBox(SphereCollider s, BoxCollider box)
@@ -218,24 +194,6 @@ namespace UnityEngine
             Vector3 c = s.WorldCenter, local = t.InverseTransformPoint(c), min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
             var closest = new Vector3(Mathf.Clamp(local.x, min.x, max.x), Mathf.Clamp(local.y, min.y, max.y), Mathf.Clamp(local.z, min.z, max.z));
             return Vector3.Distance(t.TransformPoint(closest), c) <= s.WorldRadius;
-        }
-
-        // Separating axis test of two oriented boxes.
-        static bool BoxBox(BoxCollider a, BoxCollider b)
-        {
-            Vector3[] Axes(BoxCollider x) { var r = x.transform.rotation; return new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward }; }
-            Vector3 Half(BoxCollider x) { var s = x.transform.lossyScale; return new Vector3(Mathf.Abs(s.x * x.size.x), Mathf.Abs(s.y * x.size.y), Mathf.Abs(s.z * x.size.z)) * 0.5f; }
-            Vector3[] ua = Axes(a), ub = Axes(b);
-            Vector3 ha = Half(a), hb = Half(b), d = b.transform.TransformPoint(b.center) - a.transform.TransformPoint(a.center);
-            var tests = new List<Vector3>(ua.Concat(ub));
-            foreach (var x in ua) foreach (var y in ub) { var c = Vector3.Cross(x, y); if (c.sqrMagnitude > 1e-8f) tests.Add(c.normalized); }
-            foreach (var l in tests)
-            {
-                float ra = 0, rb = 0;
-                for (int i = 0; i < 3; i++) { ra += ha[i] * Mathf.Abs(Vector3.Dot(ua[i], l)); rb += hb[i] * Mathf.Abs(Vector3.Dot(ub[i], l)); }
-                if (Mathf.Abs(Vector3.Dot(d, l)) > ra + rb) return false;
-            }
-            return true;
         }
     }
 }

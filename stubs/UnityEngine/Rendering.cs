@@ -39,35 +39,27 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public Color color { get; set; } = Color.white;
     }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
     // Keeps the encoded image bytes it was given; nothing is decoded.
     public class Texture2D : Texture
     {
         byte[] data;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
         public bool LoadImage(byte[] bytes) { data = bytes; return bytes != null && bytes.Length > 0; }
         public byte[] EncodeToJPG() => data ?? new byte[0];
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; set; }
     }
 
     public class Material : Object
     {
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
-        public Material() { }
-        public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
     }
 
     public class Mesh : Object
@@ -82,9 +74,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -92,18 +82,16 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
     }
 
-    public enum ParticleSystemRenderMode { Billboard, Stretch, HorizontalBillboard, VerticalBillboard, Mesh, None }
+    public enum ParticleSystemRenderMode { Billboard, Stretch }
 
     public class ParticleSystemRenderer : Renderer
     {
@@ -129,10 +117,9 @@ namespace UnityEngine
         }
 
         List<Particle> particles = new List<Particle>();
-        public bool isPlaying { get; private set; }
         public int particleCount => particles.Count;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public void Emit(EmitParams p, int count)
         {
             for (int i = 0; i < count; i++)

@@ -7,26 +7,13 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
     {
         [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0>
-    {
-        [NonSerialized] readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
 
@@ -47,7 +34,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -67,20 +53,18 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text { get; set; } = "";
         public int fontSize { get; set; } = 14;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture { get; set; }
     }
@@ -102,11 +86,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         string m_Text = "";
         public Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public string text
         {
             get => m_Text;
@@ -116,41 +98,19 @@ namespace UnityEngine.UI
                 if (value == m_Text) return;
                 m_Text = value;
                 if (textComponent != null) textComponent.text = value;
-                onValueChanged.Invoke(value);
             }
         }
     }
 
-    // value is kept within the options (Unity's Dropdown): setting it with no options does nothing.
+    // value is kept within the options (Unity's Dropdown); there are none here, so setting it does nothing.
     public class Dropdown : Selectable
     {
-        [Serializable] public class OptionData
-        {
-            public string text;
-            public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-        }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
         int m_Value;
-        public List<OptionData> options { get; set; } = new List<OptionData>();
         public Text captionText { get; set; }
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
         public int value
         {
             get => m_Value;
-            set
-            {
-                if (value == m_Value || options.Count == 0) return;
-                m_Value = Mathf.Clamp(value, 0, options.Count - 1);
-                RefreshShownValue();
-                onValueChanged.Invoke(m_Value);
-            }
-        }
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = m_Value < options.Count ? options[m_Value].text : "";
+            set { }
         }
     }
 

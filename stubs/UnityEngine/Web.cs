@@ -1,7 +1,6 @@
 // Stand-in of Unity's WWW and WWWForm (real HTTP, done synchronously in the constructor): plain replacement, Unity can't run here.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -14,10 +13,9 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         readonly List<(string field, byte[] data, string fileName, string mimeType)> files = new List<(string, byte[], string, string)>();
 
-        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(CultureInfo.InvariantCulture));
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-            => files.Add((fieldName, contents ?? new byte[0], fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
+        public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+            => files.Add((fieldName, contents, fileName, mimeType));
 
         // url-encoded, or multipart/form-data once binary data was added
         internal HttpContent ToContent()
@@ -36,7 +34,7 @@ namespace UnityEngine
     }
 
     // GET without a form, POST with one. error: the transport failure, or "<code> <reason>" for a non-2xx answer.
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -51,7 +49,6 @@ namespace UnityEngine
             this.url = url;
             try
             {
-                if (url.StartsWith("file://")) { bytes = File.ReadAllBytes(new Uri(url).LocalPath); return; }
                 using var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
                 if (form != null) request.Content = form.ToContent();
                 using var response = client.Send(request);
@@ -66,8 +63,6 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
         public void LoadImageIntoTexture(Texture2D texture) => texture.LoadImage(bytes);
-        public void Dispose() { }
     }
 }
