@@ -5,9 +5,7 @@ public static class Extensions
 {
 	public static void SetAlpha(this Graphic graphic, float alpha)
 	{
-		Color color = graphic.color;
-		color.a = alpha;
-		graphic.color = color;
+		graphic.color = graphic.color.CloneWithAlpha (alpha);
 	}
 
 	public static void SetPosition(this RectTransform rectTransform, float x, float y)

@@ -44,10 +44,7 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in objects.ToArray())
-                if (go.transform.parent == null && !go.destroyed && !go.Quiet && go.activeInHierarchy) Deactivate(go);
-            foreach (var go in objects.ToArray())
-                if (go.transform.parent == null) DestroyNow(go);
+            DestroyRoots(objects.Where(g => g.transform.parent == null).ToArray());
             objects.Clear(); pending.Clear(); deferDepth = 0;
             destroyQueue.Clear(); coroutines.Clear(); invocations.Clear();
             scenes.Clear(); pendingScene = -1; activeScene = -1;
@@ -98,14 +95,19 @@ namespace UnityEngine
         {
             int index = pendingScene;
             pendingScene = -1;
-            var roots = objects.Where(g => g.transform.parent == null && !g.kept && !g.IsAsset).ToArray();
-            foreach (var r in roots) if (!r.destroyed && r.activeInHierarchy) Deactivate(r);
-            foreach (var r in roots) DestroyNow(r);
+            DestroyRoots(objects.Where(g => g.transform.parent == null && !g.kept && !g.IsAsset).ToArray());
             activeScene = index;
             BeginDefer();
             try { scenes[index].build(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { EndDefer(); }
+        }
+
+        // OnDisable on every live root first, then the destruction.
+        static void DestroyRoots(GameObject[] roots)
+        {
+            foreach (var r in roots) if (!r.destroyed && !r.Quiet && r.activeInHierarchy) Deactivate(r);
+            foreach (var r in roots) DestroyNow(r);
         }
 
         // ---- object lifecycle ----
