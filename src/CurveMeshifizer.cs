@@ -164,7 +164,7 @@ public class CurveMeshifizer : MonoBehaviour
 
         if (firstVisibleIndex > 0)
         {
-            lastNormalRight = Vector3.Cross(Vector3.back, path.wpointsReparametrized[firstVisibleIndex].position - path.wpointsReparametrized[firstVisibleIndex - 1].position).normalized;
+            lastNormalRight = Vector3.Cross(Vector3.back, visibleReparametrizedWaypoints[firstVisibleIndex].position - visibleReparametrizedWaypoints[firstVisibleIndex - 1].position).normalized;
         }
         else
         {

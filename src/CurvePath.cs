@@ -82,7 +82,7 @@ public class CurvePath : MonoBehaviour {
 
     protected void ClearPath()
     {
-        for (int i = 0; i < transform.childCount; ++i)
+        for (int i = transform.childCount - 1; i >= 0; --i)
         {
             DestroyImmediate(transform.GetChild(i).gameObject);
         }
@@ -288,7 +288,7 @@ public class CurvePath : MonoBehaviour {
                 }
                 else
                 {
-                    return candidates[nearestIdx + offset];
+                    return wpointsReparametrized[(nearestPoint.id + offset) % wpointsReparametrized.Length];
                 }
             }
             else

@@ -222,8 +222,8 @@ public class FPSPlayerController : MonoBehaviour
             }
             else
             {
-                MaxSpeed = Mathf.Lerp(speedWhenReachingFinalApproach, 0.001f, norm);
-                Acceleration = Mathf.Lerp(speedWhenReachingFinalApproach, 0.1f, norm);
+                MaxSpeed = Mathf.Lerp(speedWhenReachingFinalApproach, 0.001f, approachNorm);
+                Acceleration = Mathf.Lerp(accelWhenReachingFinalApproach, 0.1f, approachNorm);
             }
         }
         else
@@ -381,7 +381,7 @@ public class CurveMath
                     var alpw = new ArcLengthWaypoint();
                     alpw.id = arrIndex;
                     alpw.position = thisPoint;
-                    alpw.forward = (thisPoint - lastPoint).normalized;
+                    alpw.forward = t == 0 ? t1.normalized : (thisPoint - lastPoint).normalized;
                     alpw.distFromOrigin = trackLength;
                     arr.Add(alpw);
                     distFromWp = 0;

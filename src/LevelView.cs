@@ -48,8 +48,8 @@ public class LevelView:MonoBehaviour
 			XRSettings.LoadDeviceByName("cardboard");
 			yield return null;
 			XRSettings.enabled = true;
-			Init ();
 		}
+		Init ();
 	}
 	void Init()
 	{
@@ -120,6 +120,8 @@ public class LevelView:MonoBehaviour
 	}
 	void OnStartSessionError(Hashtable res)
 	{ 
+		startSessionButton.gameObject.SetActive (true);
+		stopSessionButton.gameObject.SetActive (false);
 		switch (res ["status"].ToString ())
 		{
 		case "suspended":
@@ -201,6 +203,7 @@ public class LevelView:MonoBehaviour
 				time = timeLimit;
 				messageLabel.text = "TIME'S UP";
 				messageLabel.gameObject.SetActive (true);
+				stopSessionButton.gameObject.SetActive (false);
 				StopSession ();
 			}
 			currentTimeField.text = TimeUtils.ConvertTime (time);

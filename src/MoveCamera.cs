@@ -26,7 +26,7 @@ public class MoveCamera : MonoBehaviour
         }
         if (!Input.GetMouseButton(0)) isRotating = false;
         if (!Input.GetMouseButton(1)) isPanning = false;
-        if (!Input.GetMouseButton(2)) isZooming = false;
+        if (!Input.GetMouseButton(1)) isZooming = false;
         if (isRotating)
         {
             Vector3 pos = Camera.main.ScreenToViewportPoint(Input.mousePosition - mouseOrigin);

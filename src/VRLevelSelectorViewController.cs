@@ -141,12 +141,14 @@ public class VRLevelSelectorViewController : MonoBehaviour {
 			RaycastHit hit;
 			if(Physics.Raycast(cam.transform.position, cam.transform.forward,out hit, 2000, gazeSubComponentMask.value))
 			{
-				if(focusedButton == null)
+				GazeButton gazeBtn = hit.collider.GetComponent<GazeButton>();
+				if(focusedButton != gazeBtn)
 				{
-					GazeButton gazeBtn = hit.collider.GetComponent<GazeButton>();
+					if(focusedButton != null)
+						focusedButton.OnGazeOut();
+					focusedButton = gazeBtn;
 					if(gazeBtn != null)
 					{
-						focusedButton = gazeBtn;
 						focusedButton.OnGazeIn(hit);
 					}
 				}
@@ -229,7 +231,7 @@ public class VRLevelSelectorViewController : MonoBehaviour {
 		{
 			snapshot = uiTrSnapshots.GetSnapshotFor(lockIcon.rectTransform);
 			lockIcon.rectTransform.DOAnchorPos3D(snapshot.localPosition - transitionDir * uiTransitionDisplacement,0.5f,false).SetEase(Ease.InBack).SetDelay(0.4f);
-			lockIcon.DOFade(1.0f,0.45f).SetDelay(0.5f);
+			lockIcon.DOFade(0.0f,0.45f).SetDelay(0.5f);
 		}
 	}
 
@@ -330,7 +332,8 @@ public class VRLevelSelectorViewController : MonoBehaviour {
 
 	void OnPlanetLostFocus(UINavPlanet p)
 	{
-		haveChoosenPath = false;
+		if(haveChoosenPath == true)
+			return;
 		TransitionOutPlanetUI();
 		currentSelectedPlanet = null;
 

@@ -44,12 +44,17 @@ namespace Tests
                 g.Do("click startSessionButton", "wait 2");
                 Assert.Contains("Text messageLabel: TIME'S UP", g.Screen);
                 Assert.Contains("Text currentTimeField: 00:01:50", g.Screen);
+                g.Open("Level-00"); // the cardboard device is loaded already
+                Assert.Contains("Button startSessionButton", g.Screen);
             }
             using (var g = ToLevelZero(hash))
             {
                 Call("remote.Authenticate", "deleteAccount", new { hash });
                 g.Do("click startSessionButton", "wait 0.5");
-                Assert.Contains(LabelManager.GetLabel("error_session_nouser"), g.Screen);
+                var screen = g.Screen;
+                Assert.Contains(LabelManager.GetLabel("error_session_nouser"), screen);
+                Assert.Contains("Button startSessionButton", screen);
+                Assert.DoesNotContain("stopSessionButton", screen);
             }
         }
 
@@ -151,7 +156,7 @@ namespace Tests
             Assert.Equal("VRLevelSelector", g.Scene);
             g.Do("look Orion", "wait 1.5");
             Assert.Contains("Text bestTimeTx: 01:01:50", g.Screen);
-            g.Do("look startLevelBtn", "wait 3");
+            g.Do("look startLevelBtn", "wait 1.7", "look 0 80", "wait 2"); // the gaze leaves the planet while the screen fades
             Assert.Equal("Level-02", g.Scene);
             g.Open("VRLevelSelector").Do("look Kepler", "wait 1.5", "look backToRBtn", "wait 3");
             Assert.Equal("MainMenu", g.Scene);
@@ -167,6 +172,7 @@ namespace Tests
             for (int i = 1; i < points.Length; i++)
                 Assert.InRange(points[i].distFromOrigin - points[i - 1].distFromOrigin, 0.5f, 1.5f); // one point each 0.5 of arc, in steps of t
             Assert.InRange(path.trackLength - points[points.Length - 1].distFromOrigin, 0f, 1f);
+            Assert.True(Vector3.Dot(points[0].forward, points[1].forward) > 0.9f);
             var nearest = path.GetNearestPointOnCurve(new Vector3(3, 0, 40));
             Assert.InRange(nearest.position.z, 39f, 41f);
             Assert.True(Vector3.Dot(nearest.forward, Vector3.forward) > 0.9f);

@@ -48,6 +48,9 @@ namespace Tests
             g.Do("click termsAcceptToggle");
             Assert.Contains("Button okButton: NEXT (disabled)", g.Screen);
             Assert.StartsWith("error: button okButton is not interactable", g.Do("click okButton"));
+            Alert.Perform("Leave?", null); // a confirm over the terms left on 'no' can be answered
+            Assert.DoesNotContain("(disabled)", g.Screen);
+            g.Do("click okButton", "wait 1", "click startButton", "wait 1");
             g.Do("click termsAcceptToggle", "click okButton", "wait 2.5");
             Assert.Equal("MainMenu", g.Scene);
             Assert.Equal(1, PlayerPrefs.GetInt("accept_conditions"));

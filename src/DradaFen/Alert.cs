@@ -222,6 +222,7 @@ namespace DradaFen
 			// Set buttons label
 			instance.okButton.GetComponentInChildren<Text>().text = okLabel;
 			instance.okButton.gameObject.SetActive(true);
+			instance.okButton.interactable = true;
 			instance.cancelButton.gameObject.SetActive(false);
 			instance.buttons.gameObject.SetActive(true);
 
@@ -333,6 +334,7 @@ namespace DradaFen
 			instance.okButton.GetComponentInChildren<Text>().text = okLabel;
 			instance.cancelButton.GetComponentInChildren<Text>().text = cancelLabel;
 			instance.okButton.gameObject.SetActive(true);
+			instance.okButton.interactable = true;
 			instance.cancelButton.gameObject.SetActive(true);
 			instance.buttons.gameObject.SetActive(true);
 

@@ -124,7 +124,7 @@ namespace DradaFen
 			}
 
 			// Multitouch Debug
-			if (Input.touchSupported && Input.touches.Length >= 4)
+			if (Input.touchSupported && Input.touches.Length >= 4 && Input.touches[3].phase == TouchPhase.Began)
 			{
 				this.scrollRect.gameObject.SetActive(!this.scrollRect.gameObject.activeSelf);
 			}

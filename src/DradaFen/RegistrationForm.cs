@@ -74,7 +74,7 @@ namespace DradaFen
             RegisterKit.OnUserDataError += OnUserDataError;
         }
 
-        void OnDisable()
+        void OnDestroy()
         {
             RegisterKit.OnUserDataReady -= OnUserDataReady;
             RegisterKit.OnUserDataError -= OnUserDataError;
@@ -377,7 +377,7 @@ namespace DradaFen
                         if (texture.texture != null)
                         {
                             byte[] bytes = ((Texture2D)texture.texture).EncodeToJPG();
-                            binaryfields.Add(new BinaryParam("file_data", bytes, "Picture.jpg", "multipart/form-data"));
+                            binaryfields.Add(new BinaryParam("file_data", bytes, "Picture.jpg", "image/jpeg"));
                         }
                     }
                     else
@@ -473,9 +473,12 @@ namespace DradaFen
 
         IEnumerator LoadFromWWW(string url)
         {
-            WWW imgreq = new WWW(url);
+            using WWW imgreq = new WWW(url);
 
             yield return imgreq;
+
+            if (!string.IsNullOrEmpty(imgreq.error))
+                yield break;
 
             Texture2D tex = new Texture2D(200, 200);
             imgreq.LoadImageIntoTexture(tex);

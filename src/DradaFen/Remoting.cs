@@ -66,7 +66,7 @@ namespace DradaFen
                     form.AddBinaryData(binaryParams[t].fieldName, binaryParams[t].data, binaryParams[t].fileName, binaryParams[t].mimeType);
             }
 
-            WWW req = new WWW(rootURL, form);
+            using WWW req = new WWW(rootURL, form);
 
             yield return req;
 
@@ -87,9 +87,12 @@ namespace DradaFen
                 if (debug)
                     Debug.Log("RemotingCSharp: Request SUCCESS. JSON Result: " + req.text);
 
-                Hashtable result = (Hashtable)JSON.Decode(req.text);
+                Hashtable result = JSON.Decode(req.text) as Hashtable;
 
-                successCallback(result);
+                if (result != null)
+                    successCallback(result);
+                else
+                    errorCallback(new Hashtable { { "success", "false" }, { "details", req.text }, { "status", "error" } });
             }
         }
     }
@@ -101,7 +104,7 @@ namespace DradaFen
         public string mimeType = string.Empty;
         public byte[] data;
 
-        public BinaryParam(string fieldName, byte[] data, string fileName = "picture.jpg", string mimeType = "multipart/form-data")
+        public BinaryParam(string fieldName, byte[] data, string fileName = "picture.jpg", string mimeType = "image/jpeg")
         {
             this.fieldName = fieldName;
             this.fileName = fileName;

@@ -95,8 +95,11 @@ namespace UnityEngine
         C = 99, LeftShift = 304
     }
 
+    public enum TouchPhase { Began }
+
     public struct Touch
     {
+        public TouchPhase phase;
     }
 
     public class Gyroscope

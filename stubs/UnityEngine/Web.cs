@@ -34,7 +34,7 @@ namespace UnityEngine
     }
 
     // GET without a form, POST with one. error: the transport failure, or "<code> <reason>" for a non-2xx answer.
-    public class WWW
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -64,5 +64,8 @@ namespace UnityEngine
         }
 
         public void LoadImageIntoTexture(Texture2D texture) => texture.LoadImage(bytes);
+
+        // The answer is read whole in the constructor: nothing is left open to release.
+        public void Dispose() { }
     }
 }
