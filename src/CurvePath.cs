@@ -68,7 +68,7 @@ public class CurvePath : MonoBehaviour {
             }
         }
 
-        wpointsReparametrized = CurveMath.reparametrizeHermite(this, euclidianMaxPerReparametrizedPoint / 1f, precisionTimeStep);
+        wpointsReparametrized = CurveMath.reparametrizeHermite(this, euclidianMaxPerReparametrizedPoint, precisionTimeStep);
     }
 
 

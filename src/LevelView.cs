@@ -92,7 +92,7 @@ public class LevelView:MonoBehaviour
 	}
 	private void DisplayInfo()
 	{
-		float best = (float)PlayerPrefs.GetInt ("scoreL" + level.ToString ()) / 1000f;
+		float best = PlayerPrefs.GetInt ("scoreL" + level.ToString ()) / 1000f;
 		bestTimeField.text = TimeUtils.ConvertTime (best);
 		startSessionButton.gameObject.SetActive (true);
 		blackScreen.DOColor (new Color (0, 0, 0, 0), 1f);

@@ -193,7 +193,7 @@ public class MainMenuView:MonoBehaviour
 	{
 		Debug.Log ("update score for planet : " + selectedLevel.ToString());
 		Debug.Log ("score stored : " + PlayerPrefs.GetInt ("scoreL" + selectedLevel.ToString()));
-		float best = ((float)PlayerPrefs.GetInt ("scoreL" + selectedLevel.ToString()) / 1000f);
+		float best = PlayerPrefs.GetInt ("scoreL" + selectedLevel.ToString()) / 1000f;
 		levelScoreField.text = LabelManager.GetLabel("label_yourscore")+" : "+ TimeUtils.ConvertTime (best);
 	}
 

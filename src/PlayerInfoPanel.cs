@@ -28,7 +28,7 @@ public class PlayerInfoPanel : MonoBehaviour
 
 	public void ShowUserInfo()
 	{
-		float best = (float)PlayerPrefs.GetInt ("scoreL" + level) / 1000f;
+		float best = PlayerPrefs.GetInt ("scoreL" + level) / 1000f;
 		usernameField.text = PlayerPrefs.GetString ("username");
 		infoField.text = LabelManager.GetLabel ("label_besttime") + " : " + TimeUtils.ConvertTime (best);
 	}

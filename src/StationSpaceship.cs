@@ -75,7 +75,7 @@ public class StationSpaceship : MonoBehaviour
             }
             else if (nextIdx >= 0)
             {
-                var norm = (float)nextIdx / (float)RUN_DECEL_WPS_COUNT;
+                var norm = (float)nextIdx / RUN_DECEL_WPS_COUNT;
                 calcSpeed = Mathf.Pow(Mathf.Lerp(MIN_SPEED, this.speed, norm), 1.1f);
             }
         }

@@ -98,7 +98,7 @@ namespace DradaFen
 		private void HandleDebugLog(string logString, string stackTrace, LogType type)
 		{
 			// Add log
-			string message = logString.ToString() + "\n";
+			string message = logString + "\n";
 
 			if (instance.separator != string.Empty)
 			{

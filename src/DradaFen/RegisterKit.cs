@@ -28,11 +28,11 @@ namespace DradaFen
 		void Awake() {
 			if(instance == null) {
 				instance = this;
-				remoting = GetComponentInChildren<Remoting>() as Remoting;
+				remoting = GetComponentInChildren<Remoting>();
 				if(remoting) {
 					remoting.rootURL = rootURL + "/php/Remoting.php";
 				}
-				fbConnect = GetComponentInChildren<FBConnect>() as FBConnect;
+				fbConnect = GetComponentInChildren<FBConnect>();
 				if(fbConnect) {
 					fbConnect.graphVersion = "2.10";
 					fbConnect.loginURL = rootURL + "/php/services/facebook/login.php";
