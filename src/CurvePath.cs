@@ -100,8 +100,6 @@ public class CurvePath : MonoBehaviour {
 
     void OnDrawGizmos()
     {
-        var initPos = transform.position;
-
         Gizmos.color = editMode ? Color.grey : Color.grey.CloneWithAlpha(.25f);
 
         if (editMode)
@@ -122,7 +120,6 @@ public class CurvePath : MonoBehaviour {
 
     void OnDrawGizmosSelected()
     {
-        var initPos = transform.position;
         Gizmos.color = editMode ? Color.green.CloneWithAlpha(0.5f) : Color.green.CloneWithAlpha(0.25f);
 
         if (editMode)

@@ -4,7 +4,6 @@ public class LandingTarget : MonoBehaviour
 {
     // Use this for initialization
 
-    public LandingTarget() { }
     private void Start() { }
 
     // Update is called once per frame

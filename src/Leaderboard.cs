@@ -55,7 +55,7 @@ public class LeaderBoard : MonoBehaviour
         string positionString = string.Empty;
         string timeString = string.Empty;
 
-        hasRanking = (position == -1 || position > maxPlayers) ? false : true;
+        hasRanking = position != -1 && position <= maxPlayers;
 
         LeaderBoardRow[] rows = content.GetComponentsInChildren<LeaderBoardRow>(true);
 

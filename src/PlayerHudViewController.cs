@@ -131,7 +131,7 @@ public class PlayerHudViewController : MonoBehaviour
 		driftDisplay.gameObject.SetActive(true);
 		DOTween.Kill(driftDisplay);
             driftDisplay.SetAlpha(0f);
-            driftDisplay.text = ("DRIFTING DETECTED !");
+            driftDisplay.text = "DRIFTING DETECTED !";
             driftDisplay.DOFade(0.65f, 0.25f);
 	}
 
@@ -150,7 +150,7 @@ public class PlayerHudViewController : MonoBehaviour
 		driftDisplay.gameObject.SetActive(true);
 		DOTween.Kill(driftDisplay);
             driftDisplay.SetAlpha(0f);
-            driftDisplay.text = ("WRONG DIRECTION !");
+            driftDisplay.text = "WRONG DIRECTION !";
             driftDisplay.DOFade(0.65f, 0.25f);
 	}
 

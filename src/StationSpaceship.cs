@@ -102,10 +102,6 @@ public class StationSpaceship : MonoBehaviour
         if (!active)
             return;
 
-        var backIdx = wpIdx - 1;
-        backIdx = backIdx < 0 ? (levelPath.wpointsReparametrized.Length - 1) : backIdx;
-        var wp = this.points[wpIdx];
-        var backWp = this.points[backIdx];
         var dir = this.fw * this.calcSpeed * Time.deltaTime;
         this.transform.position += dir;
 

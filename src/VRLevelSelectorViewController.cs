@@ -118,8 +118,7 @@ public class VRLevelSelectorViewController : MonoBehaviour {
 
 		haveChoosenPath = true;
 
-		string sceneToLoad = string.Empty;
-		sceneToLoad = "MainMenu";
+		string sceneToLoad = "MainMenu";
 
 		appMask.gameObject.SetActive(true);
 		appMask.SetAlpha(0);

@@ -458,8 +458,7 @@ namespace DradaFen
                 {
                     Texture2D texture = new Texture2D(200, 200);
 
-                    byte[] bytes;
-                    bytes = File.ReadAllBytes(result);
+                    byte[] bytes = File.ReadAllBytes(result);
                     texture.LoadImage(bytes);
 
                     registerForm.pictureField.texture = texture;
