@@ -69,7 +69,7 @@ public class StationSpaceship : MonoBehaviour
         {
             if (nextIdx >= points.Length - RUN_DECEL_WPS_COUNT)
             {
-                var norm = Mathf.Pow((nextIdx - (points.Length - RUN_DECEL_WPS_COUNT)) / 20f, 2);
+                var norm = Mathf.Pow((nextIdx - (points.Length - RUN_DECEL_WPS_COUNT)) / (float)RUN_DECEL_WPS_COUNT, 2);
 
                 calcSpeed = Mathf.Lerp(this.speed, MIN_SPEED, norm);
             }
