@@ -79,8 +79,8 @@ public class LeaderBoard : MonoBehaviour
 				rowGO = Instantiate(rowPrefab); 
 			}
 
-			RectTransform rowrTransform = rowGO.GetComponent<RectTransform>();
-            rowrTransform.SetParent(content.transform);
+			RectTransform rowRectTransform = rowGO.GetComponent<RectTransform>();
+            rowRectTransform.SetParent(content.transform);
 
             LeaderBoardRow rowc = rowGO.GetComponent<LeaderBoardRow>();
 
@@ -108,7 +108,7 @@ public class LeaderBoard : MonoBehaviour
                     positionString = pos;
             }
 
-            rowrTransform.localScale = new Vector3(1, 1, 1);
+            rowRectTransform.localScale = new Vector3(1, 1, 1);
             index++;
         }
 

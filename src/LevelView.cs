@@ -24,7 +24,6 @@ public class LevelView:MonoBehaviour
 	private float time;
 	private bool started;
 
-	private static Dictionary<string,int> dm;
 	// Use this for initialization
 	void Awake()
 	{

@@ -39,7 +39,7 @@ public class MainMenuView:MonoBehaviour
 
 	private Vector3 swipePos = new Vector3 ();
 	private Vector3 swipeStartPos=new Vector3();
-	private Vector3 tmp = new Vector3 ();
+	private Vector3 planetNavTarget = new Vector3 ();
 	// Use this for initialization
 	void Awake()
 	{
@@ -78,7 +78,7 @@ public class MainMenuView:MonoBehaviour
 		RegisterKit.RefreshUserData ();
 		Input.gyro.enabled = true;
 		Input.gyro.updateInterval = 0.0167f;
-		tmp = planetNav.transform.position;
+		planetNavTarget = planetNav.transform.position;
 		bgAngle = new Vector3 ();
 	}
 	void OnApplicationFocus(bool hasFocus)
@@ -102,7 +102,7 @@ public class MainMenuView:MonoBehaviour
 			if (menuNav.activeSelf && !settingsPanel.component.activeSelf && !secretCodePanel.component.activeSelf && Alert.hidden) {
 				if (Input.GetMouseButton (0)) {
 					swipeDelta = Input.mousePosition - startPos;
-					tmp.x = swipeStartPos.x + (swipeDelta.x * 0.075f);
+					planetNavTarget.x = swipeStartPos.x + (swipeDelta.x * 0.075f);
 				}
 				if (Input.GetMouseButtonUp (0)) {
 					float threshold = swipeSpacing * 0.15f;
@@ -111,12 +111,12 @@ public class MainMenuView:MonoBehaviour
 					} else if (swipeDelta.x < -threshold) {
 						OnNextPlanetButtonClick ();
 					} else {
-						tmp.x = swipeStartPos.x;
+						planetNavTarget.x = swipeStartPos.x;
 					}
 					isSwipping = false;
 
 				}
-				planetNav.transform.position = Vector3.Lerp (planetNav.transform.position, tmp, Time.deltaTime * 5);
+				planetNav.transform.position = Vector3.Lerp (planetNav.transform.position, planetNavTarget, Time.deltaTime * 5);
 			}
 		}
 		if (Input.gyro.enabled) {
@@ -199,7 +199,7 @@ public class MainMenuView:MonoBehaviour
 
 	void OnNavChanged()
 	{
-		tmp = planetNav.transform.position;
+		planetNavTarget = planetNav.transform.position;
 		transiting = false;
 	}
 	void Goto(string sceneName)
